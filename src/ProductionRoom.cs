@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ProductionRoom : BaseRoom
+{
+    /// <summary>
+    /// Empty override, so this room consumes nothing on its turn.
+    /// </summary>
+    protected override void UseResource()
+    {
+        
+    }
+}
