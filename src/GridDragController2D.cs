@@ -30,8 +30,8 @@ public class GridDragController2D : MonoBehaviour
     [SerializeField] private float _followLerp = 30f;
     [SerializeField] private float _liftY = 0f;
     /// <summary>
-    /// Added to the current z every frame before lerping, so a dragged room keeps drifting toward
-    /// the camera while held.
+    /// Added once to the z the room had when the drag began, so a held room stays this far in
+    /// front.
     /// </summary>
     [SerializeField] private float _liftZ = -0.1f; // negative => closer to camera (in front)
 
@@ -42,6 +42,7 @@ public class GridDragController2D : MonoBehaviour
     private SpriteRenderer _draggedSr;
     private int _draggedSrBaseOrder;
     private Vector2 _grabOffset;
+    private float _dragStartZ;
     private Vector3 _shelfPosCached;
     private PointerEventData _ped;
     /// <summary>
@@ -102,7 +103,7 @@ public class GridDragController2D : MonoBehaviour
         Vector2 target2 = pointerWorld + _grabOffset;
 
         Vector3 currentPos = _dragged.transform.position;
-        Vector3 target = new Vector3(target2.x, target2.y + _liftY, currentPos.z + _liftZ);
+        Vector3 target = new Vector3(target2.x, target2.y + _liftY, _dragStartZ + _liftZ);
         // Frame-rate scaled follow; with _followLerp 30 at 60 fps the factor is 0.5, so half the
         // remaining gap closes each frame, and above 1 it overshoots Lerp's clamp to a direct
         // snap.
@@ -135,6 +136,7 @@ public class GridDragController2D : MonoBehaviour
         // Keeps the grab point under the pointer so the room does not jump to centre on the
         // cursor.
         _grabOffset = (Vector2)room.transform.position - pointerWorld;
+        _dragStartZ = room.transform.position.z;
 
         RaiseDraggedSorting();
 
@@ -187,6 +189,7 @@ public class GridDragController2D : MonoBehaviour
         _draggedSrBaseOrder = _draggedSr != null ? _draggedSr.sortingOrder : 0;
 
         _grabOffset = (Vector2)_dragged.transform.position - pointerWorld;
+        _dragStartZ = _dragged.transform.position.z;
 
         RaiseDraggedSorting();
 
@@ -202,6 +205,7 @@ public class GridDragController2D : MonoBehaviour
         if (_gameManager == null) _gameManager = FindFirstObjectByType<GameManager>();
 
         DraggedFromUiMeta uiMeta = _dragged.GetComponent<DraggedFromUiMeta>();
+        RoomSpawnMeta spawnMeta = _dragged.GetComponent<RoomSpawnMeta>();
 
         Vector2 pointerWorld = GetPointerWorld();
         // Null _grid still throws here even after the lookup fails.
@@ -228,6 +232,12 @@ public class GridDragController2D : MonoBehaviour
                 // UI-spawned rooms have no shelf spot to return to, so a failed drop removes them
                 // and the slot icon reappears instead.
                 Destroy(_dragged.gameObject);
+            }
+            else if (spawnMeta != null)
+            {
+                // Option B: the card comes back, and the room goes unless told to stay.
+                if (spawnMeta.uiCard != null) spawnMeta.uiCard.SetActive(true);
+                if (spawnMeta.destroyOnFailedDrop) Destroy(_dragged.gameObject);
             }
             else if (_shelfPositions.TryGetValue(_dragged, out _shelfPosCached))
             {

@@ -212,10 +212,18 @@ public class PlaylistPlayer : MonoBehaviour
 
             PlayOne(_index);
 
-            yield return WaitTrackEndSafe(_audioSource);
+            // Next or Previous may start another track during the wait or the gap; the loop then
+            // waits for that track instead of advancing past it.
+            int playing;
+            do
+            {
+                playing = _index;
+                yield return WaitTrackEndSafe(_audioSource);
 
-            if (_gapSeconds > 0f)
-                yield return new WaitForSeconds(_gapSeconds);
+                if (_gapSeconds > 0f)
+                    yield return new WaitForSeconds(_gapSeconds);
+            }
+            while (_index != playing);
 
             int nextIndex = GetNextIndex();
 

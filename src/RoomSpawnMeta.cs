@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Marks a room spawned from a UI card; GridDragController2D does not read it, so its fields have
-/// no effect there.
+/// Marks a room spawned from a UI card; on a failed drop GridDragController2D shows uiCard again
+/// and destroys the room when destroyOnFailedDrop is set.
 /// </summary>
 public sealed class RoomSpawnMeta : MonoBehaviour
 {

@@ -26,7 +26,7 @@ public sealed class UIRoomSpawnAndDrag : MonoBehaviour, IPointerDownHandler
 
         BaseRoom spawned = Instantiate(_roomPrefab, spawnPos, Quaternion.identity, _worldParent);
         RoomSpawnMeta meta = spawned.gameObject.AddComponent<RoomSpawnMeta>();
-        // The controller does not read this flag.
+        // On a failed drop the controller shows the card again and destroys the room.
         meta.destroyOnFailedDrop = true;
         meta.uiCard = gameObject;
 

@@ -18,6 +18,15 @@ public class MusicTests
     }
 
     [Fact]
+    public void NextAndPreviousMoveOneTrack()
+    {
+        HostSession host = Game("call Music Next", "wait 0.5");
+        Assert.Equal("Track2", Music.clip.name);
+        host.Do("call Music Previous", "wait 0.5");
+        Assert.Equal("Track1", Music.clip.name);
+    }
+
+    [Fact]
     public void PauseHoldsTheTrackResumeGoesOnAndStopEndsIt()
     {
         HostSession host = Game("call Music Pause");

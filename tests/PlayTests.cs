@@ -44,6 +44,21 @@ public class PlayTests
     }
 
     [Fact]
+    public void OptionBCardComesBackAfterAFailedDropAndStaysHiddenOncePlaced()
+    {
+        HostSession host = Game("point 1180 300", "press");
+        Assert.False(Active("Canvas/OptionB"));
+        Assert.Equal(1, SpawnedRooms);
+        host.Do(OffBoard, "wait 0.3", "release", "wait 0.1");
+        Assert.True(Active("Canvas/OptionB"));
+        Assert.Equal(0, SpawnedRooms);
+
+        host.Do("point 1180 300", "press", Cell(6, 2), "wait 0.3", "release", "wait 0.1");
+        Assert.False(Active("Canvas/OptionB"));
+        Assert.Equal(Scenes.Cell(6, 2), HostSession.Find("ProductionRoom(Clone)").transform.position);
+    }
+
+    [Fact]
     public void WorldShelfRoomGoesBackOffTheBoardIsPlacedOnItAndIsNotPickedAgain()
     {
         HostSession host = Game("point 172 468", "press", OffBoard, "wait 0.3", "release", "wait 0.1");
@@ -59,6 +74,13 @@ public class PlayTests
         host.Do("point 172 90", "press", Cell(7, 5), "wait 0.3");
         Assert.Equal(new Vector3(-6.5f, -3.5f, 0f), HostSession.Find("Shelf/GeneratorRoom").transform.position);
         Assert.Equal(1, SpawnedRooms);
+    }
+
+    [Fact]
+    public void HeldRoomStaysJustInFrontOfTheBoard()
+    {
+        Game("point 172 468", "press", "wait 5");
+        Assert.Equal(-0.1f, HostSession.Find("Shelf/PumpRoom").transform.position.z, 0.001f);
     }
 
     [Fact]
