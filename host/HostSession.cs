@@ -160,7 +160,7 @@ public sealed class HostSession
             if (go.GetComponent<TMP_Text>() is TMP_Text text)
             {
                 line.Append("  \"" + text.text?.Replace("\n", "\\n") + "\"");
-                if (text.color.ToString() != Color.white.ToString()) line.Append("  " + text.color);
+                if (!text.color.Equals(Color.white)) line.Append("  " + text.color);
             }
             if (alpha <= 0f) line.Append("  hidden");
             else if (alpha < 1f) line.Append(Invariant($"  alpha {alpha:0.00}"));
