@@ -46,9 +46,7 @@ namespace UnityEngine
         /// <summary>A fresh start: the scene and all running state are dropped.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in roots.ToArray()) DestroyNow(root);
-            _coroutines.Clear();
-            _toDestroy.Clear();
+            Unload();
             _pendingScene = null;
             sceneName = null;
             quitRequested = false;
@@ -78,7 +76,7 @@ namespace UnityEngine
             _coroutines.RemoveAll(co => co.done);
             DG.Tweening.DOTween.Update(deltaTime);
             int count = _toDestroy.Count;
-            foreach (Object obj in _toDestroy.Take(count).ToArray()) DestroyNow(obj);
+            foreach (Object obj in _toDestroy.GetRange(0, count)) DestroyNow(obj);
             _toDestroy.RemoveRange(0, count);
         }
 
@@ -93,14 +91,20 @@ namespace UnityEngine
         {
             string name = _pendingScene;
             _pendingScene = null;
-            foreach (GameObject root in roots.ToArray()) DestroyNow(root);
-            _coroutines.Clear();
-            _toDestroy.Clear();
+            Unload();
             sceneName = name;
             _loading = true;
             try { _scenes[name](); }
             finally { _loading = false; }
             foreach (GameObject root in roots.ToArray()) Activate(root);
+        }
+
+        // The scene's objects get OnDisable and OnDestroy; its coroutines and pending destroys go.
+        static void Unload()
+        {
+            foreach (GameObject root in roots.ToArray()) DestroyNow(root);
+            _coroutines.Clear();
+            _toDestroy.Clear();
         }
 
         internal static void Send(Behaviour b, string message, params object[] args)
