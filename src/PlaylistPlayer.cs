@@ -63,6 +63,7 @@ public class PlaylistPlayer : MonoBehaviour
     private float _savedTime;                             // Сохранённое время трека (пауза приложения)
     private AudioClip _savedClip;                         // Сохранённый клип (пауза приложения)
     private int _lastShuffleIndex = -1;                   // Последний индекс при shuffle
+    private bool _paused;                                 // Пауза, включённая пользователем (Pause)
 
     // Радио
     private int _radioIndex;                              // Индекс текущего радио-трека
@@ -156,6 +157,8 @@ public class PlaylistPlayer : MonoBehaviour
 
     public void Pause()
     {
+        _paused = true;
+
         if (_audioSource != null && _audioSource.isPlaying)
             _audioSource.Pause();
 
@@ -165,6 +168,8 @@ public class PlaylistPlayer : MonoBehaviour
 
     public void Resume()
     {
+        _paused = false;
+
         if (_audioSource != null)
             _audioSource.UnPause();
 
@@ -263,8 +268,8 @@ public class PlaylistPlayer : MonoBehaviour
                 }
 
                 // Time.deltaTime is scaled, so the interval and the fades stall while
-                // Time.timeScale is 0.
-                elapsed += Time.deltaTime;
+                // Time.timeScale is 0; the interval also stalls while the player is paused.
+                if (!_paused) elapsed += Time.deltaTime;
                 yield return null;
             }
 
@@ -338,6 +343,7 @@ public class PlaylistPlayer : MonoBehaviour
         }
 
         _audioSource.Play();
+        _paused = false;
     }
 
     // Ждёт примерное окончание трека (учитывает паузу и смену клипа)
@@ -354,9 +360,11 @@ public class PlaylistPlayer : MonoBehaviour
             // Если источник переключили на другой клип — считаем трек завершённым
             if (source.clip != clip) yield break;
 
-            // The end is detected by position, not isPlaying, so a paused source keeps this wait
-            // going. For a 180 s clip the wait ends once time reaches 179.95 s.
+            // The end is detected by position, or by the source having stopped on its own (a long
+            // frame can pass the margin); a paused source keeps this wait going. For a 180 s clip
+            // the wait ends once time reaches 179.95 s.
             if (source.time >= clip.length - 0.05f) yield break;
+            if (!source.isPlaying && !_paused) yield break;
 
             yield return null;
         }
@@ -448,8 +456,9 @@ public class PlaylistPlayer : MonoBehaviour
 
         if (pause)
         {
-            // Сохраняем состояние, когда приложение уходит в фон/пауза
-            _savedClip = _audioSource.clip;
+            // Сохраняем состояние, когда приложение уходит в фон/пауза. Only a playing clip is saved,
+            // so a stopped or paused player stays silent on return.
+            _savedClip = _audioSource.isPlaying ? _audioSource.clip : null;
             // The saved time is used by PlayOne and on resume only while the same clip is still
             // assigned.
             _savedTime = _audioSource.clip != null ? _audioSource.time : 0f;
@@ -467,6 +476,9 @@ public class PlaylistPlayer : MonoBehaviour
                 if (!_audioSource.isPlaying)
                     _audioSource.Play();
             }
+
+            // The saved state serves this return only; later plays of the clip start from 0.
+            _savedClip = null;
         }
     }
 }

@@ -55,6 +55,11 @@ public class ScoreEfect : MonoBehaviour
         if (_scoteText == null || _rectTransform == null || _canvasGroup == null)
             return;
 
+        // A play still running is completed first, so the popup is back at rest, and its fade is
+        // killed.
+        _currentTween?.Kill(true);
+        _canvasGroup.DOKill();
+
         // Сброс состояния
         _canvasGroup.alpha = 1f;
         // The resting position is read before the offset, so repeated plays always end at the same

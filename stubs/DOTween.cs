@@ -1,5 +1,5 @@
 // Small working replacement for DOTween (DG.Tweening), outside code: tweens a float of a target frame
-// by frame over a duration, with an ease, a completion callback and Kill. Written from its callers.
+// by frame over a duration, with an ease, a completion callback, Kill and DOKill. Written from its callers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +20,13 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
 
-        public void Kill() => DOTween.tweens.Remove(this);
+        /// <summary>Stops the tween; complete sets its end value and runs OnComplete first.</summary>
+        public void Kill(bool complete = false)
+        {
+            if (!DOTween.tweens.Remove(this) || !complete) return;
+            setter(to);
+            onComplete?.Invoke();
+        }
 
         /// <summary>Moves the value and tells whether the tween has ended.</summary>
         internal bool Advance(float deltaTime)
@@ -91,6 +97,12 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static void DOKill(this Component target)
+        {
+            foreach (Tween tween in DOTween.tweens.ToArray())
+                if (tween.target == target) tween.Kill();
+        }
+
         public static Tween DOAnchorPosY(this RectTransform target, float endValue, float duration) =>
             DOTween.To(target, () => target.anchoredPosition.y, y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), endValue, duration);
 

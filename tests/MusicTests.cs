@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Launch;
@@ -11,19 +12,28 @@ public class MusicTests
     public void PlaylistPlaysItsTracksInOrder()
     {
         HostSession host = Game();
-        Assert.Equal("Track1", Music.clip.name);
+        AudioClip track1 = Music.clip;
+        Assert.Equal("Track1", track1.name);
         Assert.True(Music.isPlaying);
         host.Execute("wait 30");
         Assert.Equal("Track2", Music.clip.name);
+
+        // After a gap, in which Track2 ends, an empty entry is passed over and the list starts again.
+        Scenes.Set(Get<PlaylistPlayer>("Music"), "_gapSeconds", 1f, "_tracks", new List<AudioClip> { track1, Music.clip, null });
+        host.Execute("wait 27.5");
+        Assert.Equal("Track1", Music.clip.name);
+        Assert.True(Music.isPlaying);
     }
 
     [Fact]
     public void NextAndPreviousMoveOneTrack()
     {
-        HostSession host = Game("call Music Next", "wait 0.5");
+        HostSession host = Game("wait 10", "pause", "resume", "call Music Next", "wait 0.5");
         Assert.Equal("Track2", Music.clip.name);
         host.Do("call Music Previous", "wait 0.5");
         Assert.Equal("Track1", Music.clip.name);
+        // Track1 starts again from its beginning, not where the application was sent away.
+        Assert.True(Music.time < 1f);
     }
 
     [Fact]
@@ -31,13 +41,14 @@ public class MusicTests
     {
         HostSession host = Game("call Music Pause");
         float time = Music.time;
-        host.Execute("wait 1");
-        Assert.False(Music.isPlaying);
-        Assert.Equal(time, Music.time);
+        // Neither a radio insert nor the application's return plays over the pause.
+        host.Do("wait 21", "pause", "resume", "wait 1");
+        Assert.False(Music.isPlaying || Get<AudioSource>("Music/Radio").isPlaying);
+        Assert.Equal((time, 1f), (Music.time, Music.volume));
         host.Do("call Music Resume", "wait 1");
         Assert.True(Music.isPlaying && Music.time > time);
 
-        host.Do("call Music Stop", "wait 1");
+        host.Do("call Music Stop", "pause", "resume", "wait 1");
         Assert.False(Music.isPlaying);
     }
 

@@ -136,5 +136,10 @@ public class PlayTests
         Assert.InRange(popup.GetComponent<CanvasGroup>().alpha, 0.01f, 0.99f);
         host.Execute("wait 0.3");
         Assert.Equal(0f, popup.GetComponent<CanvasGroup>().alpha);
+
+        // A second score mid-rise still rests at 0 and fades only after its own rise.
+        host.Do("call Shelf/GeneratorRoom/Score PlayScoreEffect", "wait 0.25", "call Shelf/GeneratorRoom/Score PlayScoreEffect", "wait 0.6");
+        Assert.Equal(0f, popup.rectTransform.anchoredPosition.y, 0.001f);
+        Assert.InRange(popup.GetComponent<CanvasGroup>().alpha, 0.01f, 0.99f);
     }
 }
