@@ -73,9 +73,7 @@ namespace DG.Tweening
                     tween.Kill();
                     continue;
                 }
-                if (!tween.Advance(deltaTime)) continue;
-                tween.Kill();
-                tween.onComplete?.Invoke();
+                if (tween.Advance(deltaTime)) tween.Kill(true);
             }
         }
     }
