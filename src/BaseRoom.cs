@@ -60,10 +60,10 @@ public class BaseRoom : MonoBehaviour
         timer = _timeToDestroy;
         // The cast truncates toward zero, so an influence of 2.7 becomes 2.
         _influenceVisual.SetInfluence((int)_influence.x, (int)_influence.y);
-        _waterT.text = _water.x == 0 ? $"{_water.x}-{_water.y}" : $"{_water.x}-{_water.y}";
-        _energyT.text = _energy.x == 0 ? $"{_energy.x}-{_energy.y}" : $"{_energy.x}-{_energy.y}";
-        _peopleT.text = _people.x == 0 ? $"{_people.x}-{_people.y}" : $"{_people.x}-{_people.y}";
-        _worksT.text = _works.x == 0 ? $"{_works.x}-{_works.y}" : $"{_works.x}-{_works.y}";
+        _waterT.text = $"{_water.x}-{_water.y}";
+        _energyT.text = $"{_energy.x}-{_energy.y}";
+        _peopleT.text = $"{_people.x}-{_people.y}";
+        _worksT.text = $"{_works.x}-{_works.y}";
     }
 
     private bool _stateDestroy;
@@ -71,7 +71,7 @@ public class BaseRoom : MonoBehaviour
 
     public bool StateDestroy { get => _stateDestroy; set
         {
-            if (_stateDestroy = !value) timer = _timeToDestroy;
+            if (!value) timer = _timeToDestroy;
             _stateDestroy = value;
         }
     }
@@ -86,10 +86,10 @@ public class BaseRoom : MonoBehaviour
     {
         if (StateDestroy)
         {
-            _score.SetText((int)_scoreInDestroy);
+            _score.SetText(_scoreInDestroy);
             _score.PlayScoreEffect();
             GameManager.Instance.Score += _scoreInDestroy;
-;        }
+        }
         else
         {
             GameManager.Instance.Score += _scoreInMotion;
