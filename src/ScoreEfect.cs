@@ -39,12 +39,12 @@ public class ScoreEfect : MonoBehaviour
         }
     }
 
-    public void SetText(int text)
+    public void SetText(int score)
     {
         // Example: 5 gives "+5" in green, 0 gives "0" in green, and -3 gives "-3" in red.
-        _scoteText.text = text > 0 ? "+" + text.ToString() : text.ToString();
+        _scoteText.text = score > 0 ? "+" + score.ToString() : score.ToString();
 
-        Color targetColor = text >= 0 ? Color.green : Color.red;
+        Color targetColor = score >= 0 ? Color.green : Color.red;
 
         _scoteText.color = targetColor;
     }
@@ -73,7 +73,7 @@ public class ScoreEfect : MonoBehaviour
             .OnComplete(() =>
             {
                 // После завершения движения текст исчезает
-                _canvasGroup.DOFade(0f, fadeDuration).OnComplete(() => { });
+                _canvasGroup.DOFade(0f, fadeDuration);
             });
     }
 
