@@ -235,7 +235,7 @@ public class GridDragController2D : MonoBehaviour
             }
             else if (spawnMeta != null)
             {
-                // Option B: the card comes back, and the room goes unless told to stay.
+                // A UIRoomSpawnAndDrag room: the card comes back, and the room goes unless told to stay.
                 if (spawnMeta.uiCard != null) spawnMeta.uiCard.SetActive(true);
                 if (spawnMeta.destroyOnFailedDrop) Destroy(_dragged.gameObject);
             }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-// "Option B": Canvas UI element reads mouse down, spawns a real world room,
+// Canvas UI element reads mouse down, spawns a real world room,
 // then delegates following/dragging to GridDragController2D.
 public sealed class UIRoomSpawnAndDrag : MonoBehaviour, IPointerDownHandler
 {

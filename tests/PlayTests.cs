@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using static Launch;
 
-// GaldeniaScene through the pointer: card icons at (172 + 160 i, 60) px, Option B at (1180, 300),
-// the shelf's pump at (172, 468) and its generator at (172, 108), partly under card 0.
+// GaldeniaScene through the pointer: card icons at (172 + 160 i, 60) px, the spawn card at
+// (1180, 300), the shelf's pump at (172, 468) and its generator at (172, 108), partly under card 0.
 public class PlayTests
 {
     const string OffBoard = "point 1000 400";
@@ -44,17 +44,17 @@ public class PlayTests
     }
 
     [Fact]
-    public void OptionBCardComesBackAfterAFailedDropAndStaysHiddenOncePlaced()
+    public void SpawnCardComesBackAfterAFailedDropAndStaysHiddenOncePlaced()
     {
         HostSession host = Game("point 1180 300", "press");
-        Assert.False(Active("Canvas/OptionB"));
+        Assert.False(Active("Canvas/SpawnCard"));
         Assert.Equal(1, SpawnedRooms);
         host.Do(OffBoard, "wait 0.3", "release", "wait 0.1");
-        Assert.True(Active("Canvas/OptionB"));
+        Assert.True(Active("Canvas/SpawnCard"));
         Assert.Equal(0, SpawnedRooms);
 
         host.Do("point 1180 300", "press", Cell(6, 2), "wait 0.3", "release", "wait 0.1");
-        Assert.False(Active("Canvas/OptionB"));
+        Assert.False(Active("Canvas/SpawnCard"));
         Assert.Equal(Scenes.Cell(6, 2), HostSession.Find("ProductionRoom(Clone)").transform.position);
     }
 
